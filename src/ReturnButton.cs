@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ReturnButton : MonoBehaviour
+{
+    public void OnClick()
+    {
+        GameController.Instance.Return();
+    }
+}
