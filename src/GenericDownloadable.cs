@@ -28,6 +28,10 @@ public interface IDownloadableWorkflow<T>
     System.Action<T> OnCanceled { get; set; }
 }
 
+public interface IStandardDownloadable : IDownloadable, IDownloadableWorkflow<IStandardDownloadable>
+{
+}
+
 public abstract class GenericDownloadable<T> : IStandardDownloadable
 {
     private DownloadableState _state;
