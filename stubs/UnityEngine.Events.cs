@@ -79,7 +79,6 @@ namespace UnityEngine.UI
         public Sprite sprite;
         public bool preserveAspect;
 
-        // Never overridden here.
         public Sprite overrideSprite => sprite;
     }
 }

@@ -412,7 +412,6 @@ public class SpriteRenderer : Component
     public Bounds bounds => new Bounds { size = Vector3.Scale(transform.lossyScale, sprite.rect.size * 0.01f) };
 }
 
-// An orthographic camera.
 public class Camera : Behaviour
 {
     public float orthographicSize = 5;
