@@ -198,6 +198,7 @@ public static class Scene
             Console.WriteLine(name + ": " + loaded.State + ", OnSuccess");
             onSuccess();
         };
+        download.OnStartLoading = loaded => Console.WriteLine(name + ": " + loaded.State + ", OnStartLoading");
         download.OnError = loaded => Console.WriteLine(name + ": " + loaded.State + ", OnError");
         Game.StartCoroutine(download.LoadAsync());
         Console.WriteLine(name + ": " + download.State);

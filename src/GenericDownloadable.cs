@@ -63,10 +63,10 @@ public abstract class GenericDownloadable<T> : IStandardDownloadable
                         {
                             OnProgress(this);
                         }
-                        else if (OnStartLoading != null)
-                        {
-                            OnStartLoading(this);
-                        }
+                    }
+                    else if (OnStartLoading != null)
+                    {
+                        OnStartLoading(this);
                     }
 
                     break;

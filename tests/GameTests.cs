@@ -121,6 +121,7 @@ public class GameTests
         string output = Run("crossadv " + url + "adv.json");
         Assert.Contains($"version 1.2, timestamp 1700000000, image {url}adv.png, url https://example.com/app", output);
         Assert.Contains("sprite: SUCCESS, OnSuccess\nsprite 3x2", output);
+        Assert.Single(Regex.Matches(output, "json: LOADING, OnStartLoading"));
         Assert.Contains("Json not found by this URL\njson: FAILED, OnError", Run("crossadv " + url + "none.json"));
         Assert.Contains("json: FAILED, OnError", Run("crossadv http://127.0.0.1:1/adv.json"));
     }
