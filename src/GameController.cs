@@ -89,12 +89,12 @@ public class GameController : Singleton<GameController>
             Puzzle = null;
         }
 
-        GameObject peiceOfShit = Instantiate(Puzzles[i - 1]);
-        peiceOfShit.transform.parent = PuzzleContainer.transform;
-        peiceOfShit.name = "Puzzle";
-        peiceOfShit.SetActive(true);
+        GameObject puzzle = Instantiate(Puzzles[i - 1]);
+        puzzle.transform.parent = PuzzleContainer.transform;
+        puzzle.name = "Puzzle";
+        puzzle.SetActive(true);
 
-        Puzzle = peiceOfShit.GetComponent<PuzzleController>();
+        Puzzle = puzzle.GetComponent<PuzzleController>();
         Puzzle.OnDone.AddListener(Complete);
         Puzzle.Show();
         Status = StatusOption.Puzzle;
