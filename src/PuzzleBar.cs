@@ -32,11 +32,11 @@ public class PuzzleBar : MonoBehaviour
                 continue;
             }
             
-            float peace = currentPlace.Transform.rect.width;
-            curentPos += peace * 0.5f;
+            float width = currentPlace.Transform.rect.width;
+            curentPos += width * 0.5f;
             currentPlace.TargetPosition = new Vector2(curentPos, 0);
             
-            curentPos += peace * 0.5f;
+            curentPos += width * 0.5f;
             curentPos += offset;
             
             _places[i] = currentPlace;
@@ -66,18 +66,18 @@ public class PuzzleBar : MonoBehaviour
             holderRect.anchorMin = new Vector2(0, 0);
             holderRect.anchorMax = new Vector2(0, 1);
             
-            GameObject peiceOfShit = new GameObject("Part" + i);
-            peiceOfShit.transform.parent = holderRect;
-            RectTransform rect = peiceOfShit.AddComponent<RectTransform>();
+            GameObject part = new GameObject("Part" + i);
+            part.transform.parent = holderRect;
+            RectTransform rect = part.AddComponent<RectTransform>();
             rect.localPosition = Vector3.zero;
             rect.offsetMin = -holderRect.rect.size * 0.5f;
             rect.offsetMax = holderRect.rect.size * 0.5f;
             rect.localScale = Vector3.one;
-            Image img = peiceOfShit.AddComponent<Image>();
+            Image img = part.AddComponent<Image>();
             img.sprite = it;
             img.preserveAspect = true;
 
-            EventTrigger trigger = peiceOfShit.AddComponent<EventTrigger>();
+            EventTrigger trigger = part.AddComponent<EventTrigger>();
             EventTrigger.Entry entry = new EventTrigger.Entry();
             entry.eventID = EventTriggerType.BeginDrag;
             entry.callback.AddListener(data => { OnBeginDrag((PointerEventData) data); });
@@ -105,9 +105,9 @@ public class PuzzleBar : MonoBehaviour
 
         CalcPositions();
 
-        foreach (var u in _places)
+        foreach (var place in _places)
         {
-            u.Transform.anchoredPosition = u.TargetPosition;
+            place.Transform.anchoredPosition = place.TargetPosition;
         }
     }
 
@@ -162,8 +162,8 @@ public class PuzzleBar : MonoBehaviour
         Canvas canvas = gameObject.GetComponentInParent<Canvas>();
 
         _dragedObject.transform.SetParent(canvas.transform);
-        Sprite _s = _dragedObject.GetComponent<Image>().overrideSprite;
-        (_dragedObject.transform as RectTransform).DOSizeDelta(_s.rect.size * 0.9f, 0.2f);
+        Sprite overrideSprite = _dragedObject.GetComponent<Image>().overrideSprite;
+        (_dragedObject.transform as RectTransform).DOSizeDelta(overrideSprite.rect.size * 0.9f, 0.2f);
     }
 
     private void OnEndDrag(PointerEventData data)
@@ -216,11 +216,11 @@ public class PuzzleBar : MonoBehaviour
             Vector3 targetPosition = closeRenderer.transform.position;
             Vector3 targetScale = closeRenderer.transform.localScale;
 
-            Sprite _s = rect.GetComponent<Image>().overrideSprite;
-            Vector3 divider = rect.sizeDelta.Div(_s.rect.size);
+            Sprite overrideSprite = rect.GetComponent<Image>().overrideSprite;
+            Vector3 scale = rect.sizeDelta.Div(overrideSprite.rect.size);
 
             closeRenderer.transform.position = handlePosition.ToVector3(closeRenderer.transform.position.z);
-            closeRenderer.transform.localScale = divider;
+            closeRenderer.transform.localScale = scale;
             closeRenderer.gameObject.SetActive(true);
 
             closeRenderer.transform.DOMove(targetPosition, 0.3f);
@@ -255,13 +255,13 @@ public class PuzzleBar : MonoBehaviour
 
             dragedTransform.DOSizeDelta(returnPlace.Transform.rect.size, 0.2f);
 
-            Sequence doMoveHuge = DOTween.Sequence();
-            doMoveHuge.Append(dragedTransform.DOMove(returnPlace.Transform.position,0.2f).SetEase(Ease.Linear));
+            Sequence returnSequence = DOTween.Sequence();
+            returnSequence.Append(dragedTransform.DOMove(returnPlace.Transform.position,0.2f).SetEase(Ease.Linear));
             Vector3 diff = (returnPlace.Transform.position - dragedTransform.position);
-            doMoveHuge.Append(dragedTransform.DOPunchPosition(diff * 0.15f, 0.3f, 14, 1));
+            returnSequence.Append(dragedTransform.DOPunchPosition(diff * 0.15f, 0.3f, 14, 1));
            
             
-            doMoveHuge.OnComplete(() =>
+            returnSequence.OnComplete(() =>
             {
                 dragedTransform.SetParent(returnPlace.Transform);
                 dragedTransform.anchoredPosition = Vector2.zero;
