@@ -15,7 +15,7 @@ public class DownloadableJson<TJsonType> : GenericDownloadable<DownloadableJson<
 
     public override IEnumerator LoadAsync()
     {
-        UnityWebRequestAsyncOperation operation = _request.SendWebRequest();
+        _request.SendWebRequest();
 
         State = DownloadableState.INIT;
 

@@ -20,7 +20,7 @@ public class DownloadableSprite : GenericDownloadable<DownloadableSprite>
 
     public override IEnumerator LoadAsync()
     {
-        UnityWebRequestAsyncOperation operation = _request.SendWebRequest();
+        _request.SendWebRequest();
 
         State = DownloadableState.INIT;
 

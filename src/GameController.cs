@@ -78,9 +78,7 @@ public class GameController : Singleton<GameController>
 
         StartCoroutine(Log(i));
         
-        var analytics = "StartPuzzle";
-        var param = new Dictionary<string, object>{{"id", i}};
-        UnityEngine.Analytics.Analytics.CustomEvent(analytics, param);
+        UnityEngine.Analytics.Analytics.CustomEvent("StartPuzzle", new Dictionary<string, object>{{"id", i}});
         
         
         if (Puzzle)

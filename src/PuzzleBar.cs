@@ -172,8 +172,6 @@ public class PuzzleBar : MonoBehaviour
         {
             return;
         }
-        
-        Canvas canvas = gameObject.GetComponentInParent<Canvas>();
 
         Sprite sprite = _dragedObject.GetComponent<Image>().sprite;
 
@@ -199,7 +197,7 @@ public class PuzzleBar : MonoBehaviour
             if (dist < closeDist)
             {
                 closeDist = dist;
-                closeRenderer = it.GetComponent<SpriteRenderer>();
+                closeRenderer = it;
             }
         }
 
