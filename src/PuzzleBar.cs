@@ -63,8 +63,8 @@ public class PuzzleBar : MonoBehaviour
             holderRect.localScale = Vector3.one;
             holderRect.offsetMin = new Vector2(-holderSize.width * 0.5f, 0);
             holderRect.offsetMax = new Vector2(holderSize.width * 0.5f, 0);
-            holderRect.anchorMin = new Vector2(0, 0);
-            holderRect.anchorMax = new Vector2(0, 1);
+            holderRect.anchorMin = Vector2.zero;
+            holderRect.anchorMax = Vector2.up;
             
             GameObject part = new GameObject("Part" + i);
             part.transform.parent = holderRect;

@@ -329,6 +329,7 @@ public struct Vector2
     public Vector2(float x, float y) => (this.x, this.y) = (x, y);
 
     public static Vector2 zero => new Vector2(0, 0);
+    public static Vector2 up => new Vector2(0, 1);
     public float magnitude => (float)Math.Sqrt(x * x + y * y);
 
     public static Vector2 Scale(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
